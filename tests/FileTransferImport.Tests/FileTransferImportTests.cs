@@ -209,6 +209,7 @@ namespace FileTransferImport.Tests
                     frmFileTransferImport importForm = Application.OpenForms.OfType<frmFileTransferImport>().Single();
                     Assert.Equal("OtherCatalog", Database.Text(importForm, "txtDatabase"));
                     importForm.Close();
+                    Assert.True(form.IsDisposed);
                 }
             }
             finally

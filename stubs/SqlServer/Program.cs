@@ -3,7 +3,6 @@
 // (PRELOGIN without encryption, LOGIN7 with a SQL or Windows login, SQL batches, sp_executesql and
 // stored procedure RPCs) and hands every statement on to MariaDB in sql_mode='MSSQL', where a
 // SQL Server schema is a MariaDB database.
-using System.Data;
 using System.Globalization;
 using System.Net;
 using System.Net.Sockets;

@@ -44,10 +44,11 @@ namespace JsonWrapper
             {
                 sqlConn.Open();
 
+                List<string[]> names = tables.Select(table => SplitTableName((string)table["table"])).ToList();
+
                 // Every destination table is checked before any is changed.
-                foreach (JToken table in tables)
+                foreach (string[] name in names)
                 {
-                    string[] name = SplitTableName((string)table["table"]);
 
                     using (SqlCommand sqlCmd = new SqlCommand("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_SCHEMA = @schema AND TABLE_NAME = @table", sqlConn))
                     {
@@ -63,11 +64,11 @@ namespace JsonWrapper
 
                 List<string> imported = new List<string>();
 
-                foreach (JToken table in tables)
+                for (int t = 0; t < tables.Count; t++)
                 {
-                    string[] name = SplitTableName((string)table["table"]);
+                    string[] name = names[t];
                     string tableName = Quote(name[0]) + "." + Quote(name[1]);
-                    JArray rows = (JArray)table["rows"] ?? new JArray();
+                    JArray rows = (JArray)tables[t]["rows"] ?? new JArray();
 
                     using (SqlCommand sqlCmd = new SqlCommand("DELETE FROM " + tableName, sqlConn))
                     {

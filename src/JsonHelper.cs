@@ -49,7 +49,6 @@ namespace JsonWrapper
                 // Every destination table is checked before any is changed.
                 foreach (string[] name in names)
                 {
-
                     using (SqlCommand sqlCmd = new SqlCommand("SELECT COUNT(*) FROM INFORMATION_SCHEMA.TABLES WHERE TABLE_SCHEMA = @schema AND TABLE_NAME = @table", sqlConn))
                     {
                         sqlCmd.Parameters.AddWithValue("@schema", name[0]);

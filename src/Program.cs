@@ -45,13 +45,11 @@ namespace FileTransferImport
                 MessageBox.Show("Provided connection string is invalid. Please enter a valid connection string and try again!",
                     "Error", MessageBoxButtons.OK, MessageBoxIcon.Error);
 
-                // Requires at least three "key=value" parts in the order the change-connection
-                // form expects; a shorter or different string throws here, inside the catch, with
-                // nothing to handle it.
-                string[] parsedString = currentConnectionString.Split(';');
+                // The parts are read by key, in any order; a part left out gives its default.
+                SqlConnectionStringBuilder parsedString = new SqlConnectionStringBuilder(currentConnectionString);
 
-                Application.Run(new FileTransferImport.frmChangeConnection(parsedString[0].Split('=')[1], 
-                    parsedString[1].Split('=')[1], parsedString[2].Split('=')[1], null, string.Empty));
+                Application.Run(new FileTransferImport.frmChangeConnection(parsedString.DataSource, 
+                    parsedString.InitialCatalog, parsedString.IntegratedSecurity.ToString(), null, string.Empty));
             }
         }
     }

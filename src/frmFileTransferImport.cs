@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Configuration;
 using System.Data;
+using System.Data.SqlClient;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -69,12 +70,11 @@ namespace FileTransferImport
 
         private void LoadData(string filename)
         {
-            // Assumes the first two connection string parts are "key=value" for server then
-            // database, in that order; any other order fills the wrong boxes, and a missing part
-            // throws IndexOutOfRangeException.
-            string[] parsedString = _connectionString.Split(';');
-            txtServer.Text = parsedString[0].Split('=')[1];
-            txtDatabase.Text = parsedString[1].Split('=')[1];
+            // Server and database are read by key, so their order and any other parts don't
+            // matter.
+            SqlConnectionStringBuilder parsedString = new SqlConnectionStringBuilder(_connectionString);
+            txtServer.Text = parsedString.DataSource;
+            txtDatabase.Text = parsedString.InitialCatalog;
 
             lblWarning1.Text = "";
             lblWarning2.Text = "";
@@ -142,11 +142,20 @@ namespace FileTransferImport
                     lblWarning1.Text = "";
                     lblWarning2.Text = "";
                     lbTableList.Items.Clear();
+                    _jsonStrign = null;
+
+                    // Checked before reading, so a file too big to read gets the size message.
+                    if (new FileInfo(fileName).Length / 1024 / 1024 > 500)
+                    {
+                        errorType = 2;
+                        throw new Exception();
+                    }
 
                     StreamReader reader = new StreamReader(fileName);
                     // The whole file is read into a string and then re-encoded, so memory holds
                     // both copies at once; this is why the out-of-memory message exists.
                     _document = reader.CurrentEncoding.GetBytes(reader.ReadToEnd());
+                    reader.Close();
 
                     string fileContent = string.Empty;
 

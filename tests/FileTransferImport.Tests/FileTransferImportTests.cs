@@ -5,6 +5,7 @@ using System.Data;
 using System.Data.SqlClient;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using FileTransferImport;
 using Xunit;
@@ -42,6 +43,24 @@ namespace FileTransferImport.Tests
             return path;
         }
 
+        /// <summary>
+        /// Answers each message box with Yes as soon as it is shown; one without Yes just closes.
+        /// </summary>
+        public static Timer AnswerMessageBoxesYes()
+        {
+            Timer timer = new Timer();
+            timer.Interval = 100;
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form messageBox in Application.OpenForms.Cast<Form>().Where(f => f.Modal).ToList())
+                {
+                    messageBox.DialogResult = DialogResult.Yes;
+                }
+            };
+            timer.Start();
+            return timer;
+        }
+
         public static string Text(Form form, string controlName)
         {
             return form.Controls.Find(controlName, true)[0].Text;
@@ -61,6 +80,12 @@ namespace FileTransferImport.Tests
                 Assert.Equal(configured.DataSource, Database.Text(form, "txtServer"));
                 Assert.Equal(configured.InitialCatalog, Database.Text(form, "txtDatabase"));
             }
+
+            using (frmFileTransferImport form = new frmFileTransferImport("Initial Catalog=Other=Catalog;Data Source=" + configured.DataSource))
+            {
+                Assert.Equal(configured.DataSource, Database.Text(form, "txtServer"));
+                Assert.Equal("Other=Catalog", Database.Text(form, "txtDatabase"));
+            }
         }
 
         [Fact]
@@ -74,6 +99,28 @@ namespace FileTransferImport.Tests
                 Assert.Equal(new[] { "dbo.Customers", "dbo.Orders" }, tableList.Items.Cast<string>());
                 Assert.Equal(path, Database.Text(form, "txtFileName"));
             }
+        }
+
+        [Fact]
+        public void ImportAfterOpeningFileWithoutEndMarkerKeepsEarlierFileOut()
+        {
+            Database.Scalar("DROP TABLE IF EXISTS [dbo].[ImportCustomers]");
+            Database.Scalar("CREATE TABLE [dbo].[ImportCustomers] ([Id] INT NOT NULL)");
+            string path = Database.ExportFile("dbo.ImportCustomers", "{\"table\":\"dbo.ImportCustomers\",\"rows\":[{\"Id\":1}]}");
+            string badPath = path + ".bad";
+            File.WriteAllText(badPath, File.ReadAllText(path).Replace(",[end]", ""));
+
+            using (frmFileTransferImport form = new frmFileTransferImport(Database.ConnectionString, path))
+            using (Database.AnswerMessageBoxesYes())
+            {
+                // As the Open button does with the file chosen next, then Import.
+                form.Show();
+                ((OpenFileDialog)typeof(frmFileTransferImport).GetField("searchFile", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form)).FileName = badPath;
+                typeof(frmFileTransferImport).GetMethod("LoadSelectedFile", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { badPath });
+                ((Button)form.Controls.Find("btnExecute", true)[0]).PerformClick();
+            }
+
+            Assert.Equal(0, Convert.ToInt32(Database.Scalar("SELECT COUNT(*) FROM [dbo].[ImportCustomers]")));
         }
     }
 

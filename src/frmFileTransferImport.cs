@@ -18,7 +18,7 @@ namespace FileTransferImport
     public class frmFileTransferImport : Form
     {
         private byte[] _document;
-        private string _jsonStrign;
+        private string _jsonString;
         private string _fileName;
 
         private System.ComponentModel.BackgroundWorker _worker;
@@ -142,7 +142,7 @@ namespace FileTransferImport
                     lblWarning1.Text = "";
                     lblWarning2.Text = "";
                     lbTableList.Items.Clear();
-                    _jsonStrign = null;
+                    _jsonString = null;
 
                     // Checked before reading, so a file too big to read gets the size message.
                     if (new FileInfo(fileName).Length / 1024 / 1024 > 500)
@@ -214,12 +214,12 @@ namespace FileTransferImport
                         lbTableList.Items.Clear();
                         pbImport.Increment(2);
 
-                        _jsonStrign = content[1];
+                        _jsonString = content[1];
 
                         // Estimated size in MB assuming two bytes per char; e.g. 60,000,000 chars
                         // gives 58593 * 2 / 1024 = 114. Dividing first truncates, so strings under
                         // 1024 chars count as 0.
-                        int sizeInMb = _jsonStrign.Length / 1024 * 2 / 1024;
+                        int sizeInMb = _jsonString.Length / 1024 * 2 / 1024;
 
                         // Only the 50 to 500 MB band shows the slow-import warning; both branches
                         // list the tables the same way.
@@ -405,11 +405,11 @@ namespace FileTransferImport
                                 // Strips the surrounding quotes and then brackets so JsonHelper
                                 // receives the array contents without its outer delimiters; order
                                 // matters because quotes wrap the brackets.
-                                _jsonStrign = _jsonStrign.Replace("\0", "");
-                                _jsonStrign = _jsonStrign.TrimStart('"').TrimEnd('"');
-                                _jsonStrign = _jsonStrign.TrimStart('[').TrimEnd(']');
+                                _jsonString = _jsonString.Replace("\0", "");
+                                _jsonString = _jsonString.TrimStart('"').TrimEnd('"');
+                                _jsonString = _jsonString.TrimStart('[').TrimEnd(']');
 
-                                MessageBox.Show(_jsonFacilitator.ImportJsonFile(_jsonStrign, txtDatabase.Text, "N", "N", ""),
+                                MessageBox.Show(_jsonFacilitator.ImportJsonFile(_jsonString, txtDatabase.Text, "N", "N", ""),
                                     "Message", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
                                 progress.Increment(3);

@@ -393,7 +393,7 @@ namespace FileTransferImport
                     {
                         // The import uses Windows authentication against the server and database
                         // shown, not the credentials in the configured connection string.
-                        JsonWrapper.JsonHelper _jsonFacilitator =
+                        JsonWrapper.JsonHelper jsonHelper =
                             new JsonWrapper.JsonHelper(string.Format("Data Source={0};Initial Catalog={1};Trusted_Connection=True;", txtServer.Text, txtDatabase.Text));
 
                         if (!string.IsNullOrWhiteSpace(txtFileName.Text))
@@ -409,7 +409,7 @@ namespace FileTransferImport
                                 _jsonString = _jsonString.TrimStart('"').TrimEnd('"');
                                 _jsonString = _jsonString.TrimStart('[').TrimEnd(']');
 
-                                MessageBox.Show(_jsonFacilitator.ImportJsonFile(_jsonString, txtDatabase.Text, "N", "N", ""),
+                                MessageBox.Show(jsonHelper.ImportJsonFile(_jsonString, txtDatabase.Text, "N", "N", ""),
                                     "Message", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
 
                                 progress.Increment(3);

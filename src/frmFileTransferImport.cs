@@ -518,19 +518,19 @@ namespace FileTransferImport
         {
             // Values 1 to 3 are step numbers, not percentages; each selects the number of dots
             // shown.
-            if (e.ProgressPercentage.ToString() == "1")
+            if (e.ProgressPercentage == 1)
             {
                 lblWarning1.Text = "The file is being imported. Please wait .";
                 return;
             }
 
-            if (e.ProgressPercentage.ToString() == "2")
+            if (e.ProgressPercentage == 2)
             {
                 lblWarning1.Text = "The file is being imported. Please wait . .";
                 return;
             }
 
-            if (e.ProgressPercentage.ToString() == "3")
+            if (e.ProgressPercentage == 3)
             {
                 lblWarning1.Text = "The file is being imported. Please wait . . .";
             }
